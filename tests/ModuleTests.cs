@@ -49,6 +49,15 @@ namespace DRADATO.CarryableSiegeEngines.Tests
             Assert.Empty(starter.Models);
         }
 
+        /// <summary>
+        /// Starts a campaign around the module loaded from the test's output folder, as the launcher
+        /// does.
+        /// </summary>
+        internal static Campaign StartCampaign(int heroGold = 20000)
+        {
+            return Campaign.Start(Module.Load(AppContext.BaseDirectory), heroGold);
+        }
+
         private sealed class CustomBattle : GameType
         {
         }

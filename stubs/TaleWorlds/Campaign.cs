@@ -61,8 +61,8 @@ namespace TaleWorlds.CampaignSystem
             CampaignGameStarter starter = campaign.Starter;
             starter.AddModel<PartySpeedModel>(new DefaultPartySpeedCalculatingModel());
             starter.AddModel<SiegeEventModel>(new DefaultSiegeEventModel());
-            starter.AddGameMenu("town", "{=!}You are in the town.", SetSettlementBackground, GameMenu.MenuOverlayType.SettlementWithBoth);
-            starter.AddGameMenu("village", "{=!}You are in the village.", SetSettlementBackground, GameMenu.MenuOverlayType.SettlementWithBoth);
+            starter.AddGameMenu("town", "{=!}You are in the town of {SETTLEMENT_NAME}. Its treasury holds {SETTLEMENT_GOLD} gold.", InitSettlementMenu, GameMenu.MenuOverlayType.SettlementWithBoth);
+            starter.AddGameMenu("village", "{=!}You are in the village of {SETTLEMENT_NAME}.", InitSettlementMenu, GameMenu.MenuOverlayType.SettlementWithBoth);
             MBTextManager.Variables["GOLD_ICON"] = " gold";
 
             MBObjectManager.Instance = new MBObjectManager();
@@ -95,9 +95,12 @@ namespace TaleWorlds.CampaignSystem
             MenuContext.GameMenu = null;
         }
 
-        private static void SetSettlementBackground(MenuCallbackArgs args)
+        private static void InitSettlementMenu(MenuCallbackArgs args)
         {
-            args.MenuContext.SetBackgroundMeshName(Current.CurrentSettlement.Name.ToLowerInvariant() + "_background");
+            Settlement settlement = Current.CurrentSettlement;
+            MBTextManager.Variables["SETTLEMENT_NAME"] = settlement.Name;
+            MBTextManager.Variables["SETTLEMENT_GOLD"] = settlement.Gold.ToString();
+            args.MenuContext.SetBackgroundMeshName(settlement.Name.ToLowerInvariant() + "_background");
         }
     }
 
