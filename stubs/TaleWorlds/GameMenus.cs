@@ -12,7 +12,6 @@ namespace TaleWorlds.CampaignSystem.GameMenus
     {
         public enum MenuOverlayType
         {
-            None,
             SettlementWithBoth
         }
 
@@ -38,7 +37,6 @@ namespace TaleWorlds.CampaignSystem.GameMenus
     {
         public enum LeaveType
         {
-            Default,
             Manage,
             Trade,
             Leave

@@ -116,10 +116,7 @@ namespace TaleWorlds.CampaignSystem.Siege
 {
     public enum SiegeBombardTargets
     {
-        None,
-        Wall,
-        RangedEngines,
-        People
+        None
     }
 
     public interface ISiegeEventSide
