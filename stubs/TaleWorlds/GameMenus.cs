@@ -101,12 +101,14 @@ namespace TaleWorlds.CampaignSystem.GameMenus
         }
 
         /// <summary>
-        /// Runs the consequence of the shown option at that index, when it is enabled.
+        /// Runs the consequence of the shown option at that index, when its condition, run again
+        /// now, leaves it shown and enabled.
         /// </summary>
         public void Choose(int index)
         {
-            (GameMenuOption option, MenuCallbackArgs args, _) = _shown[index];
-            if (args.IsEnabled)
+            GameMenuOption option = _shown[index].Option;
+            var args = new MenuCallbackArgs(this);
+            if (option.Condition(args) && args.IsEnabled)
             {
                 option.Consequence(args);
             }
