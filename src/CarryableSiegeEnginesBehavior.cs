@@ -72,14 +72,13 @@ namespace DRADATO.CarryableSiegeEngines
             {
                 // Each lambda captures its own definition, so every option checks, prices and
                 // builds the right engine.
-                CarryableSiegeEngineDefinition localDefinition = definition;
                 starter.AddGameMenuOption(
                     WorkshopMenuId,
-                    "dradato_cse_build_" + localDefinition.ItemId,
-                    "{=!}Build " + localDefinition.MenuName +
+                    "dradato_cse_build_" + definition.ItemId,
+                    "{=!}Build " + definition.MenuName +
                         " ({DRADATO_CSE_BUILD_COST}{GOLD_ICON})",
-                    args => BuildEngineCondition(args, localDefinition),
-                    args => BuildEngineConsequence(localDefinition));
+                    args => BuildEngineCondition(args, definition),
+                    args => BuildEngineConsequence(definition));
             }
 
             starter.AddGameMenuOption(
